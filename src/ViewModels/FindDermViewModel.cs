@@ -1,0 +1,18 @@
+using TelleDex.Models;
+using TelleDex.Views;
+using System.Net.Http;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+
+namespace TelleDex.ViewModels
+{
+    public class FindDermViewModel
+    {
+
+        public FindDermViewModel()
+        {
+        }
+
+
+    }
+}
