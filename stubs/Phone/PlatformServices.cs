@@ -94,7 +94,7 @@ namespace TelleDex.Host
 
         public IIsolatedStorageFile GetUserStoreForApplication()
         {
-            throw new NotSupportedException("The phone stand-in has no isolated storage.");
+            return new IsolatedStorage(Path.Combine(Path.GetTempPath(), "TelleDex"));
         }
 
         public void OpenUriAction(Uri uri)
@@ -121,6 +121,38 @@ namespace TelleDex.Host
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
         {
             return new SizeRequest(Size.Zero);
+        }
+
+        /// <summary>
+        /// The app's own storage (Forms keeps its image cache there), in a folder of the machine.
+        /// </summary>
+        class IsolatedStorage : IIsolatedStorageFile
+        {
+            readonly string root;
+
+            public IsolatedStorage(string root)
+            {
+                this.root = root;
+            }
+
+            public Task CreateDirectoryAsync(string path)
+            {
+                Directory.CreateDirectory(Path.Combine(root, path));
+                return Task.CompletedTask;
+            }
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Path.Combine(root, path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Path.Combine(root, path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Path.Combine(root, path))));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+            {
+                return Task.FromResult<Stream>(new FileStream(Path.Combine(root, path), mode, access, share));
+            }
         }
 
         /// <summary>

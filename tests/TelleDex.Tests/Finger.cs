@@ -15,10 +15,10 @@ namespace TelleDex.Tests
     /// </summary>
     static class Finger
     {
-        public static Phone StartPhone(bool airplaneMode = false, string position = null)
+        public static Phone StartPhone(bool airplaneMode = false, string position = null, string propertiesFile = null)
         {
             Environment.SetEnvironmentVariable("GEOLOCATOR_POSITION", position);
-            return Phone.Start(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"), airplaneMode);
+            return Phone.Start(propertiesFile ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"), airplaneMode);
         }
 
         public static void Choose(this Phone phone, string listName, Func<MainMenuItem, bool> match)
