@@ -41,7 +41,7 @@ class Services
             case "www.dermsearch.example" when method == "POST" && path == "/api/v2/findaderm/search":
                 return Json(Search(JsonNode.Parse(body)));
             case "www.dermdirectory.example" when path.StartsWith("/api/v2/findaderm/profile/"):
-                return Json(dermatologists.FirstOrDefault(n => (string)n["ProfileID"] == uri.Segments[^1])?.DeepClone());
+                return Json(dermatologists.FirstOrDefault(n => (string)n["ProfileID"] == uri.Segments[^1]));
             case "www.skin-feeds.example" when File.Exists(Path.Combine(data, "feeds" + path)):
                 return ("200 OK", "application/rss+xml", File.ReadAllText(Path.Combine(data, "feeds" + path)));
         }
