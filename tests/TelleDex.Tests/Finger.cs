@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TelleDex.Host;
@@ -37,7 +38,7 @@ namespace TelleDex.Tests
             phone.Do(() => Descendants(page).OfType<Button>().First(n => n.Text == text).SendClicked());
         }
 
-        static System.Collections.Generic.IEnumerable<Element> Descendants(Element element)
+        static IEnumerable<Element> Descendants(Element element)
         {
             return ((IElementController)element).LogicalChildren.SelectMany(n => new[] { n }.Concat(Descendants(n)));
         }
