@@ -128,7 +128,14 @@ namespace TelleDex.ViewModels
 
             using (var client = new HttpClient())
             {
-                var response = await client.GetStringAsync(url);
+                string response = null;
+                try
+                {
+                    response = await client.GetStringAsync(url);
+                }
+                catch (HttpRequestException)
+                {
+                }
                 if (response != null)
                 {
                     var deserialized = JsonConvert.DeserializeObject<List<UvIndexResponseItem>>(response);
@@ -156,7 +163,7 @@ namespace TelleDex.ViewModels
                             UvIndexText = "High";
                             UvIndexDescription = HighIndexDescription;
                         }
-                        else if (deserialized.First().UV_INDEX >= 2)
+                        else if (deserialized.First().UV_INDEX >= 3)
                         {
                             UvIndexText = "Moderate";
                             UvIndexDescription = ModerateIndexDescription;
@@ -190,7 +197,14 @@ namespace TelleDex.ViewModels
             GoogleMapApiResponseObject addressObj = null;
             using (var client = new HttpClient())
             {
-                var response = await client.GetStringAsync(url);
+                string response = null;
+                try
+                {
+                    response = await client.GetStringAsync(url);
+                }
+                catch (HttpRequestException)
+                {
+                }
                 if (response != null)
                 {
                     addressObj = JsonConvert.DeserializeObject<GoogleMapApiResponseObject>(response);
@@ -226,7 +240,7 @@ namespace TelleDex.ViewModels
 
                 var position = await locator.GetPositionAsync();
                 if (position == null)
-                    return null;
+                    throw new InvalidOperationException("The device gave no position.");
                 dialog.Hide();
                 return position;
             }

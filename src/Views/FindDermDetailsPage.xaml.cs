@@ -60,12 +60,22 @@ namespace TelleDex.Views
             using (var client = new HttpClient())
             {
                 var url = $"https://www.dermdirectory.example/api/v2/findaderm/profile/{DataModel.ProfileID}";
-                var content = await client.GetStringAsync(url);
+                try
+                {
+                    var content = await client.GetStringAsync(url);
 
-                responseModel = JsonConvert.DeserializeObject<DermProfile>(content);
+                    responseModel = JsonConvert.DeserializeObject<DermProfile>(content);
+                }
+                catch (HttpRequestException)
+                {
+                }
 
                 BindingContext = responseModel;
                 LoadProfileInformation(responseModel);
+                if (responseModel != null && IsFavorite())
+                {
+                    FavoriteButton.Text = "Remove Favorite";
+                }
             }
         }
 
@@ -175,19 +185,33 @@ namespace TelleDex.Views
 
         async void Map_Button_Clicked(object sender, EventArgs e)
         {
+            if (responseModel == null)
+            {
+                return;
+            }
             var mapPage = new MapPage();
             if (!App.ConnectionHelper.IsConnected)
             {
                 await this.DisplayAlert("No Network Connection", "Some features of Derm A to Z require an active network connection. Please check your connection and try again.", "Okay");
                 return;
             }
-            mapPage.SetDataModel(responseModel, GetContactString(responseModel, false, false).Replace("<br/>", "%20").Replace(" ", "%20"));
+            mapPage.SetDataModel(responseModel, Uri.EscapeDataString(GetContactString(responseModel, false, false).Replace("<br/>", " ")));
             await Navigation.PushAsync(mapPage);
+        }
+
+        bool IsFavorite()
+        {
+            var favorite = App.StorageHelper.GetString("FavoriteDerm");
+            return !string.IsNullOrEmpty(favorite) && JsonConvert.DeserializeObject<DermProfile>(favorite)?.ProfileID == responseModel.ProfileID;
         }
 
         void Favorite_Button_Clicked(object sender, EventArgs e)
         {
-            if (!string.IsNullOrEmpty(App.StorageHelper.GetString("FavoriteDerm")))
+            if (responseModel == null)
+            {
+                return;
+            }
+            if (IsFavorite())
             {
                 App.StorageHelper.Set("FavoriteDerm", "");
                 FavoriteButton.Text = "Set as My Favorite";

@@ -119,7 +119,7 @@ namespace TelleDex.Views
             // State
             if (StatePicker.SelectedItem != null)
             {
-                locationString += StatePicker.SelectedItem.ToString();
+                locationString += StatePicker.SelectedItem.ToString() + " ";
             }
 
             // Zip Code
@@ -165,13 +165,19 @@ namespace TelleDex.Views
             {
                 client.BaseAddress = new Uri("https://www.dermsearch.example");
                 var content = new StringContent(JsonConvert.SerializeObject(locationModel), Encoding.UTF8, "application/json");
-                var result = await client.PostAsync("/api/v2/findaderm/search", content);
-                switch (await result.Content.ReadAsStringAsync())
+                try
                 {
-                    case string s:
-                        var Radius = Convert.ToDouble(RadiusPicker.SelectedItem.ToString().Replace(" miles", ""));
-                        responseList = JsonConvert.DeserializeObject<List<FADResponseModel>>(s).Where(n => n.Distance <= Radius).ToList();
-                        break;
+                    var result = await client.PostAsync("/api/v2/findaderm/search", content);
+                    switch (await result.Content.ReadAsStringAsync())
+                    {
+                        case string s:
+                            var Radius = Convert.ToDouble(RadiusPicker.SelectedItem.ToString().Replace(" miles", ""));
+                            responseList = JsonConvert.DeserializeObject<List<FADResponseModel>>(s).Where(n => n.Distance <= Radius).ToList();
+                            break;
+                    }
+                }
+                catch (Exception ex) when (ex is HttpRequestException || ex is JsonException)
+                {
                 }
             }
 

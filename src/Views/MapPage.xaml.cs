@@ -75,10 +75,16 @@ namespace TelleDex.Views
             GoogleMapApiResponseObject addressObj = null;
             using (var client = new HttpClient())
             {
-                var json = await client.GetStringAsync(addr);
-                if (json != null)
+                try
                 {
-                    addressObj = JsonConvert.DeserializeObject<GoogleMapApiResponseObject>(json);
+                    var json = await client.GetStringAsync(addr);
+                    if (json != null)
+                    {
+                        addressObj = JsonConvert.DeserializeObject<GoogleMapApiResponseObject>(json);
+                    }
+                }
+                catch (HttpRequestException)
+                {
                 }
             }
             // Any status other than "OK", in any letter case, leaves the map unchanged.
@@ -104,7 +110,7 @@ namespace TelleDex.Views
             {
                 bool answer = await DisplayAlert("Navigation", "Do you want to navigate to " + locationPin.Address + "?", "Yes", "No");
                 if (answer)
-                    Device.OpenUri(new Uri($"https://www.google.com/maps/dir//{locationPin.Address}"));
+                    Device.OpenUri(new Uri($"https://www.google.com/maps/dir//{Uri.EscapeDataString(locationPin.Address)}"));
             };
             // Pins from earlier calls stay on the map.
             map.Pins.Add(locationPin);

@@ -135,9 +135,17 @@ namespace TelleDex.Views
             
             using (var client = new HttpClient())
             {
-                var xml = await client.GetStringAsync(rssFeedUrl);
+                XDocument doc;
+                try
+                {
+                    var xml = await client.GetStringAsync(rssFeedUrl);
 
-                var doc = XDocument.Parse(xml);
+                    doc = XDocument.Parse(xml);
+                }
+                catch (Exception ex) when (ex is HttpRequestException || ex is System.Xml.XmlException)
+                {
+                    return;
+                }
 
                 foreach (XElement node in doc.Descendants("item"))
                 {

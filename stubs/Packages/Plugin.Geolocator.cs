@@ -1,6 +1,7 @@
 // Stand-in for the Xam.Plugin.Geolocator package, which no registry here serves. It is the device's
 // location service: the position comes from the environment variable GEOLOCATOR_POSITION, given as
-// "lat,lng"; without one it fails as a device with location off does.
+// "lat,lng", or "none" for a device that has no fix and answers null; without one it fails as a
+// device with location off does.
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
@@ -25,6 +26,10 @@ namespace Plugin.Geolocator
             if (string.IsNullOrEmpty(value))
             {
                 throw new InvalidOperationException("Location services are off.");
+            }
+            if (value == "none")
+            {
+                return null;
             }
             var parts = value.Split(',');
             return new Position

@@ -1,12 +1,15 @@
 // Stand-in for the phone platform: what the Android and iOS heads do for Xamarin.Forms, without a
 // renderer. It runs the app on a main-thread queue, sends Appearing to the page that comes on top,
 // prints and answers alerts (with the accept button where there is one), prints the URIs that it
-// opens and keeps Application.Properties in a file.
+// opens and keeps Application.Properties in a file. In airplane mode, or once it loses the internet,
+// the app's requests fail.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -18,6 +21,8 @@ namespace TelleDex.Host
 {
     public class Phone : SynchronizationContext
     {
+        static readonly IWebProxy Internet = HttpClient.DefaultProxy;
+        static readonly IWebProxy NoInternet = new WebProxy("http://127.0.0.1:1");
         readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         readonly Thread mainThread = Thread.CurrentThread;
         int operations;
@@ -60,6 +65,7 @@ namespace TelleDex.Host
             var phone = Running = new Phone(propertiesFile);
             Device.PlatformServices = new PlatformServices(phone);
             CrossConnectivity.Current.AirplaneMode = airplaneMode;
+            HttpClient.DefaultProxy = airplaneMode ? NoInternet : Internet;
             MessagingCenter.Subscribe<Page, AlertArguments>(phone, Page.AlertSignalName, phone.ShowAlert);
             phone.Do(() =>
             {
@@ -114,6 +120,15 @@ namespace TelleDex.Host
             {
                 SetSynchronizationContext(previous);
             }
+        }
+
+        /// <summary>
+        /// The phone stays on a network that no longer reaches the internet: it still reports a
+        /// connection, but the app's requests fail.
+        /// </summary>
+        public void LoseInternet()
+        {
+            HttpClient.DefaultProxy = NoInternet;
         }
 
         public override void Post(SendOrPostCallback callback, object state)

@@ -37,16 +37,19 @@ class Services
             case "maps.googleapis.com" when path == "/maps/api/geocode/json":
                 return Json(query["latlng"] != null ? Geocode(Nearest(query["latlng"]), null) : Geocode(Resolve(query["address"] ?? ""), query["address"]));
             case "iaspub.epa.gov" when path.StartsWith("/enviro/efservice/getEnvirofactsUVDAILY/ZIP/"):
-                return Json(UvIndex(uri.Segments[^2].TrimEnd('/')));
+                return UvIndex(uri.Segments[^2].TrimEnd('/'));
             case "www.dermsearch.example" when method == "POST" && path == "/api/v2/findaderm/search":
                 return Json(Search(JsonNode.Parse(body)));
             case "www.dermdirectory.example" when path.StartsWith("/api/v2/findaderm/profile/"):
-                return Json(dermatologists.FirstOrDefault(n => (string)n["ProfileID"] == uri.Segments[^1]));
+                var profile = dermatologists.FirstOrDefault(n => (string)n["ProfileID"] == uri.Segments[^1]);
+                return profile == null ? NotFound : Json(profile);
             case "www.skin-feeds.example" when File.Exists(Path.Combine(data, "feeds" + path)):
                 return ("200 OK", "application/rss+xml", File.ReadAllText(Path.Combine(data, "feeds" + path)));
         }
-        return ("404 Not Found", "text/plain", "Not found");
+        return NotFound;
     }
+
+    static readonly (string, string, string) NotFound = ("404 Not Found", "text/plain", "Not found");
 
     static (string, string, string) Json(JsonNode node)
     {
@@ -99,25 +102,34 @@ class Services
         return new JsonObject { ["long_name"] = longName, ["short_name"] = shortName, ["types"] = new JsonArray(types.Select(n => (JsonNode)n).ToArray()) };
     }
 
-    JsonNode UvIndex(string zip)
+    /// <summary>
+    /// The day's reading for a zip: none for an unknown zip, and a failure for a place that has no
+    /// reading today.
+    /// </summary>
+    (string, string, string) UvIndex(string zip)
     {
         var answer = new JsonArray();
         var place = places.FirstOrDefault(n => n.Zip == zip);
+        if (place != null && place.Uv == null)
+        {
+            return ("503 Service Unavailable", "text/plain", "No reading today");
+        }
         if (place != null)
         {
             answer.Add(new JsonObject { ["ZIP_CODE"] = int.Parse(zip), ["UV_INDEX"] = place.Uv, ["UV_ALERT"] = place.Uv >= 6 ? 1 : 0 });
         }
-        return answer;
+        return Json(answer);
     }
 
     /// <summary>
     /// The dermatologists with every specialty asked for (picker indexes), nearest first. Location
-    /// "0" means anywhere; one that names no known place finds none.
+    /// "0" means anywhere; otherwise it reads "City, State Zip", any part left out, and one that
+    /// does not read so or names no known place finds none.
     /// </summary>
     JsonNode Search(JsonNode request)
     {
         var location = (string)request["Location"];
-        var place = location == "0" ? null : Resolve(location);
+        var place = location == "0" || !Regex.IsMatch(location, @"^([^,]*,)?[^,\d]*?\s*(\b\d{5})?$") ? null : Resolve(location);
         var answer = new JsonArray();
         if (location != "0" && place == null)
         {
@@ -153,5 +165,5 @@ class Services
         return 3958.8 * 2 * Math.Asin(Math.Sqrt(a));
     }
 
-    record Place(string Zip, string City, string State, string StateName, double Lat, double Lng, int Uv);
+    record Place(string Zip, string City, string State, string StateName, double Lat, double Lng, int? Uv);
 }

@@ -48,5 +48,17 @@ namespace TelleDex.Tests
             Assert.Same(categories, phone.Top);
             Assert.Equal(2, phone.Alerts.Count(n => n == "No Network Connection"));
         }
+
+        [Fact]
+        public void FeedThatCannotBeFetchedLeavesAnEmptyList()
+        {
+            var phone = Finger.StartPhone();
+            phone.Choose("MainMenuListView", n => n.Title == "Dermatology A to Z");
+            phone.LoseInternet();
+
+            phone.Choose("MainMenuList", n => n.Title == "About Dermatology");
+
+            Assert.Empty(Titles(phone.Top));
+        }
     }
 }

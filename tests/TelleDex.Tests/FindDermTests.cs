@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using TelleDex.Host;
 using TelleDex.Models;
 using TelleDex.Views;
@@ -83,7 +84,7 @@ namespace TelleDex.Tests
             Assert.Equal("1001", profile.ProfileID);
             Assert.Equal("https://www.dermdirectory.example/images/1001.jpg", ((UriImageSource)details.FindByName<Image>("ProfileImage").Source).Uri.ToString());
             var html = ((HtmlWebViewSource)details.FindByName<WebView>("ProfileWebview").Source).Html;
-            Assert.Contains("<h3>Doctor Contact Information</h3><p>Midtown Skin Center<br/>350 Fifth Avenue<br/>Suite 4100<br/>New York, NY 10001<br/>US<br/><br/>(212) 555-0101", html);
+            Assert.Contains("<h3>Doctor Contact Information</h3><p>Midtown Skin Center<br/>350 Fifth Avenue<br/>Suite #4100<br/>New York, NY 10001<br/>US<br/><br/>(212) 555-0101", html);
             Assert.Contains("<h3>Specialties</h3><p>General Dermatology<br/>Mohs Surgery</p>", html);
             Assert.Contains("<h3>Medical School</h3><p>Columbia University</p>", html);
             Assert.Contains("Walk-ins &lt;b&gt;welcome&lt;/b&gt; &amp; same-day biopsies", html);
@@ -112,13 +113,49 @@ namespace TelleDex.Tests
             var pin = Assert.Single(map.Pins);
             Assert.Equal("Jane A. Rivera", pin.Label);
             Assert.Equal(new Position(40.7506, -73.9972), pin.Position);
-            Assert.Equal("350 Fifth Avenue Suite 4100 New York, NY 10001 US", pin.Address);
+            Assert.Equal("350 Fifth Avenue Suite #4100 New York, NY 10001 US", pin.Address);
             Assert.Equal(pin.Position, map.VisibleRegion.Center);
             Assert.Equal(1.0, map.VisibleRegion.Radius.Miles);
 
             phone.Do(() => pin.SendClicked());
             Assert.Equal("Navigation", phone.Alerts.Last());
-            Assert.Equal(new Uri("https://www.google.com/maps/dir//350 Fifth Avenue Suite 4100 New York, NY 10001 US"), Assert.Single(phone.OpenedUris));
+            Assert.Equal("https://www.google.com/maps/dir//350%20Fifth%20Avenue%20Suite%20%234100%20New%20York%2C%20NY%2010001%20US", Assert.Single(phone.OpenedUris).AbsoluteUri);
+        }
+
+        [Fact]
+        public void WithoutInternetTheMapHasNoPinAndSearchFindsNone()
+        {
+            var phone = Finger.StartPhone();
+            var details = OpenFirstResultNearNewYork(phone);
+            phone.LoseInternet();
+
+            phone.Press(details, "Map");
+            Assert.Empty(((StackLayout)Assert.IsType<MapPage>(phone.Top).Content).Children.OfType<Map>().Single().Pins);
+
+            phone = Finger.StartPhone();
+            phone.Choose("MainMenuListView", n => n.Title == "Find a Dermatologist");
+            phone.LoseInternet();
+            Assert.IsType<FindDermPage>(Search(phone, "New York", "New York", "10001"));
+            Assert.Equal(new[] { "Could not find Physicians" }, phone.Alerts);
+        }
+
+        [Fact]
+        public void ButtonsPressedBeforeTheProfileArrivesDoNothing()
+        {
+            var phone = Finger.StartPhone();
+            phone.Choose("MainMenuListView", n => n.Title == "Find a Dermatologist");
+
+            phone.Do(() =>
+            {
+                var details = new FindDermDetailsPage(new FADResponseModel { ProfileID = "1001" });
+                phone.Top.Navigation.PushAsync(details);
+                var favorite = details.FindByName<Button>("FavoriteButton");
+                favorite.SendClicked();
+                ((Grid)favorite.Parent).Children.OfType<Button>().First(n => n.Text == "Map").SendClicked();
+            });
+
+            Assert.IsType<FindDermDetailsPage>(phone.Top);
+            Assert.Null(App.StorageHelper.GetString("FavoriteDerm"));
         }
 
         [Fact]
@@ -140,6 +177,25 @@ namespace TelleDex.Tests
             phone = Finger.StartPhone(propertiesFile: properties);
             phone.Choose("MainMenuListView", n => n.Title == "Find a Dermatologist");
             Assert.IsType<FindDermPage>(phone.Top);
+        }
+
+        [Fact]
+        public void FavoriteButtonActsOnTheDoctorShown()
+        {
+            var phone = Finger.StartPhone();
+            var details = OpenFirstResultNearNewYork(phone);
+            phone.Press(details, "Set as My Favorite");
+            phone.Do(() => details.Navigation.PopAsync());
+            var results = (FindDermResultsPage)phone.Top;
+            var list = results.FindByName<ListView>("ResultsListView");
+
+            phone.Do(() => list.SelectedItem = results.DataModel[1]);
+            phone.Press(phone.Top, "Set as My Favorite");
+            Assert.Equal("1002", JsonConvert.DeserializeObject<DermProfile>(App.StorageHelper.GetString("FavoriteDerm")).ProfileID);
+            phone.Do(() => phone.Top.Navigation.PopAsync());
+
+            phone.Do(() => list.SelectedItem = results.DataModel[1]);
+            Assert.Equal("Remove Favorite", phone.Top.FindByName<Button>("FavoriteButton").Text);
         }
     }
 }

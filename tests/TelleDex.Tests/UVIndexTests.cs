@@ -18,7 +18,7 @@ namespace TelleDex.Tests
             var cases = new[]
             {
                 ("98101", "Seattle", "1", "Low", "Even on low UV days"),
-                ("60601", "Chicago", "2", "Moderate", "Protect your skin today"),
+                ("60601", "Chicago", "2", "Low", "Even on low UV days"),
                 ("10001", "New York", "5", "Moderate", "Protect your skin today"),
                 ("07030", "Hoboken", "6", "High", "You can reduce your risk"),
                 ("06901", "Stamford", "7", "High", "You can reduce your risk"),
@@ -77,6 +77,29 @@ namespace TelleDex.Tests
 
             phone.Do(() => changeLocation.SendClicked());
             Assert.False(changeLocation.IsVisible);
+
+            // A device without a fix answers no position at all.
+            phone = Finger.StartPhone(position: "none");
+            phone.Choose("MainMenuListView", n => n.Title == "UV Index");
+            Assert.False(phone.Top.FindByName<Button>("ChangeLocationButton").IsVisible);
+        }
+
+        [Fact]
+        public void FailedLookupsLeaveTheIndexEmpty()
+        {
+            // The UV service has no reading for Anchorage today.
+            var phone = Finger.StartPhone();
+            phone.Do(() => App.StorageHelper.Set("ZipCode", "99501"));
+            phone.Choose("MainMenuListView", n => n.Title == "UV Index");
+            Assert.Equal("Anchorage", Shown(phone.Top, "LocationLabel"));
+            Assert.Null(Shown(phone.Top, "UVIndexNumberLabel"));
+            phone.Do(() => phone.Top.Navigation.PopAsync());
+
+            phone.Do(() => App.StorageHelper.Set("ZipCode", "98101"));
+            phone.LoseInternet();
+            phone.Choose("MainMenuListView", n => n.Title == "UV Index");
+            Assert.Null(Shown(phone.Top, "LocationLabel"));
+            Assert.Null(Shown(phone.Top, "UVIndexNumberLabel"));
         }
     }
 }
