@@ -110,12 +110,12 @@ class Services
     {
         var answer = new JsonArray();
         var place = places.FirstOrDefault(n => n.Zip == zip);
-        if (place != null && place.Uv == null)
-        {
-            return ("503 Service Unavailable", "text/plain", "No reading today");
-        }
         if (place != null)
         {
+            if (place.Uv == null)
+            {
+                return ("503 Service Unavailable", "text/plain", "No reading today");
+            }
             answer.Add(new JsonObject { ["ZIP_CODE"] = int.Parse(zip), ["UV_INDEX"] = place.Uv, ["UV_ALERT"] = place.Uv >= 6 ? 1 : 0 });
         }
         return Json(answer);
