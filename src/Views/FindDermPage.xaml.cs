@@ -168,13 +168,9 @@ namespace TelleDex.Views
                 try
                 {
                     var result = await client.PostAsync("/api/v2/findaderm/search", content);
-                    switch (await result.Content.ReadAsStringAsync())
-                    {
-                        case string s:
-                            var Radius = Convert.ToDouble(RadiusPicker.SelectedItem.ToString().Replace(" miles", ""));
-                            responseList = JsonConvert.DeserializeObject<List<FADResponseModel>>(s).Where(n => n.Distance <= Radius).ToList();
-                            break;
-                    }
+                    var json = await result.Content.ReadAsStringAsync();
+                    var radius = Convert.ToDouble(RadiusPicker.SelectedItem.ToString().Replace(" miles", ""));
+                    responseList = JsonConvert.DeserializeObject<List<FADResponseModel>>(json).Where(n => n.Distance <= radius).ToList();
                 }
                 catch (Exception ex) when (ex is HttpRequestException || ex is JsonException)
                 {
