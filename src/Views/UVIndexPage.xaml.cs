@@ -16,7 +16,7 @@ namespace TelleDex.Views
             NavigationPage.SetHasNavigationBar(this, false);
 
             var viewModel = (ViewModels.UVIndexViewModel)BindingContext;
-            viewModel.ChangeLocationDelegate = new ViewModels.UVIndexViewModel.ChangeLocationButtonPressed(ChangeLocationPressed);
+            viewModel.ChangeLocationDelegate = ChangeLocationPressed;
             viewModel.ZipcodeValidator = zipcodeValidator;
             ImgBack.BindingContext = new ViewModels.BackButtonViewModel(this, ImgBack);
 
