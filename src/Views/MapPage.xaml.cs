@@ -71,13 +71,13 @@ namespace TelleDex.Views
         public async void SetDataModel(DermProfile model, string contactStr)
         {
             // Logic for handling the pin and maps
-            string addr = $"https://maps.googleapis.com/maps/api/geocode/json?address={contactStr}";
+            string url = $"https://maps.googleapis.com/maps/api/geocode/json?address={contactStr}";
             GoogleMapApiResponseObject addressObj = null;
             using (var client = new HttpClient())
             {
                 try
                 {
-                    var json = await client.GetStringAsync(addr);
+                    var json = await client.GetStringAsync(url);
                     if (json != null)
                     {
                         addressObj = JsonConvert.DeserializeObject<GoogleMapApiResponseObject>(json);
@@ -115,7 +115,7 @@ namespace TelleDex.Views
             // Pins from earlier calls stay on the map.
             map.Pins.Add(locationPin);
             // Centres on the pin with a one-mile radius.
-            map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(position.Latitude, position.Longitude), Distance.FromMiles(1.0)));
+            map.MoveToRegion(MapSpan.FromCenterAndRadius(position, Distance.FromMiles(1.0)));
         }
 
     }
