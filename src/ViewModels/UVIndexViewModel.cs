@@ -220,7 +220,7 @@ namespace TelleDex.ViewModels
 
             // Only a result typed postal_code is used. A response without one leaves the fields
             // unchanged.
-            var streetAddress = addressObj.results.Where(n => n.types.Contains("postal_code"))?.FirstOrDefault();
+            var streetAddress = addressObj.results.Where(n => n.types.Contains("postal_code")).FirstOrDefault();
             if (streetAddress != null)
             {
                 PopulateFieldsForStreetAddress(streetAddress);
