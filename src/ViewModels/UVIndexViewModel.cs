@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
+using TelleDex.Helpers;
 using TelleDex.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -128,14 +129,7 @@ namespace TelleDex.ViewModels
 
             using (var client = new HttpClient())
             {
-                string response = null;
-                try
-                {
-                    response = await client.GetStringAsync(url);
-                }
-                catch (HttpRequestException)
-                {
-                }
+                var response = await client.TryGetStringAsync(url);
                 if (response != null)
                 {
                     var deserialized = JsonConvert.DeserializeObject<List<UvIndexResponseItem>>(response);
@@ -197,14 +191,7 @@ namespace TelleDex.ViewModels
             GoogleMapApiResponseObject addressObj = null;
             using (var client = new HttpClient())
             {
-                string response = null;
-                try
-                {
-                    response = await client.GetStringAsync(url);
-                }
-                catch (HttpRequestException)
-                {
-                }
+                var response = await client.TryGetStringAsync(url);
                 if (response != null)
                 {
                     addressObj = JsonConvert.DeserializeObject<GoogleMapApiResponseObject>(response);

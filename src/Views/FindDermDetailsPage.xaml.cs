@@ -1,3 +1,4 @@
+using TelleDex.Helpers;
 using TelleDex.Models;
 using TelleDex.ViewModels;
 using Newtonsoft.Json;
@@ -60,14 +61,10 @@ namespace TelleDex.Views
             using (var client = new HttpClient())
             {
                 var url = $"https://www.dermdirectory.example/api/v2/findaderm/profile/{DataModel.ProfileID}";
-                try
+                var content = await client.TryGetStringAsync(url);
+                if (content != null)
                 {
-                    var content = await client.GetStringAsync(url);
-
                     responseModel = JsonConvert.DeserializeObject<DermProfile>(content);
-                }
-                catch (HttpRequestException)
-                {
                 }
 
                 BindingContext = responseModel;

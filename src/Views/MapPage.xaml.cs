@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.Xaml;
 
+using TelleDex.Helpers;
 using TelleDex.ViewModels;
 using TelleDex.Models;
 using Newtonsoft.Json;
@@ -75,16 +76,10 @@ namespace TelleDex.Views
             GoogleMapApiResponseObject addressObj = null;
             using (var client = new HttpClient())
             {
-                try
+                var json = await client.TryGetStringAsync(url);
+                if (json != null)
                 {
-                    var json = await client.GetStringAsync(url);
-                    if (json != null)
-                    {
-                        addressObj = JsonConvert.DeserializeObject<GoogleMapApiResponseObject>(json);
-                    }
-                }
-                catch (HttpRequestException)
-                {
+                    addressObj = JsonConvert.DeserializeObject<GoogleMapApiResponseObject>(json);
                 }
             }
             // Any status other than "OK", in any letter case, leaves the map unchanged.
